@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class FocusButtonSelector : MonoBehaviour
+{
+    public GameObject buttonToSelect;
+
+    void OnApplicationFocus(bool hasFocus)
+    {
+        if (hasFocus)
+        {
+            SelectButton();
+        }
+    }
+
+    void SelectButton()
+    {
+        EventSystem.current.SetSelectedGameObject(null);
+        EventSystem.current.SetSelectedGameObject(buttonToSelect);
+    }
+}
