@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class GhostRoom : MonoBehaviour
+{
+    public bool filterType;
+
+    private void Start()
+    {
+        var roomManager = GameObject.Find("RoomManager").GetComponent<RoomManager>();
+
+        // filterType: a room that leads on (has SpawnPoints), else a dead end
+        var rooms = roomManager.enemyRoomPrefabs.FindAll(room => (room.GetComponentsInChildren<SpawnPoint>(true).Length > 0) == filterType);
+        Instantiate(rooms[Random.Range(0, rooms.Count)], transform.position, Quaternion.identity);
+        roomManager.currentRooms++;
+
+        Destroy(gameObject);
+        roomManager.ResetActiveRoomPlacement();
+    }
+}
