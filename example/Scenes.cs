@@ -14,7 +14,8 @@ public static class Scenes
     static GameObject ghostRoom, pedestal, staircase, potion, shop, blacksmith;
     static GameObject damageNumber, coin, poisonCloud, spawnEffect, line, cardIcon;
     static GameObject lightning, evadeText, empowered, empowerIcon;
-    static List<GameObject> rooms, weapons;
+    static List<GameObject> rooms;
+    public static List<GameObject> weapons;
     public static GameObject skeleton, sludge, vampire, witch, wizard, goblin;
 
     public static void Register()

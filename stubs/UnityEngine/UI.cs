@@ -72,12 +72,15 @@ namespace UnityEngine.EventSystems
 {
     public class EventSystem : MonoBehaviour
     {
-        public static EventSystem current { get; set; }
+        // The first live one is current, so a duplicate that a scene load destroys leaves the old one current
+        static readonly System.Collections.Generic.List<EventSystem> live = new();
+        public static EventSystem current => live.Count > 0 ? live[0] : null;
         public GameObject currentSelectedGameObject { get; private set; }
         public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
 
-        void Awake() => current = this;
-        void OnDestroy() { if (current == this) current = null; }
+        void Awake() => live.Add(this);
+        void OnDestroy() => live.Remove(this);
+        internal static void Forget() => live.Clear();
     }
 
     public class PointerEventData
