@@ -66,6 +66,7 @@ public abstract class GameTest
         {
             Object.Destroy(enemy.gameObject);
         }
+        EngineHost.Step();
         var goblin = Spawn(Scenes.goblin, 1f).GetComponent<EnemyHealth>();
         goblin.health = health;
         goblin.knockbackForce = 0f;
