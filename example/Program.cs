@@ -151,6 +151,15 @@ public static class Commands
             map.Append($"\nenemy {Name(enemy.gameObject)} at {Pos(enemy.gameObject)}, health {enemy.health:0.#}" +
                        (enemy.enemyEffects.Count > 0 ? ", " + string.Join(" ", enemy.enemyEffects) : ""));
         }
+        foreach (var text in Object.FindObjectsOfType<TextMeshPro>().Where(text => text.name == "DamageNumber(Clone)"))
+        {
+            Color32 color = text.color;
+            map.Append($"\ndamage number {text.text} at {Pos(text.gameObject)}, colour {color.r},{color.g},{color.b}");
+        }
+        foreach (var bolt in Object.FindObjectsOfType<LightningBoltAnimation>())
+        {
+            map.Append($"\nlightning bolt at {Pos(bolt.gameObject)}");
+        }
         return map.ToString();
     }
 
@@ -174,7 +183,7 @@ public static class Commands
 
     static string Status(GameObject cyrus, GameObject gameCamera)
     {
-        var status = new StringBuilder($"scene {SceneManager.GetActiveScene().name}, time scale {Time.timeScale:0.##}");
+        var status = new StringBuilder($"scene {SceneManager.GetActiveScene().name}, depth {RoomManager.currentDepth}, time scale {Time.timeScale:0.##}");
         if (cyrus != null)
         {
             var movement = cyrus.GetComponent<PlayerMovement>();
@@ -195,7 +204,9 @@ public static class Commands
             status.Append($"\nloading screen alpha {canvas.Find("LoadingScreen").GetComponent<Image>().color.a:0.##}, " +
                           $"compiling text {(canvas.Find("Compiling").gameObject.activeSelf ? "shown" : "hidden")}, " +
                           $"death screen {(canvas.Find("DeathScreen").gameObject.activeSelf ? "shown" : "hidden")}, " +
-                          $"camera size {gameCamera.GetComponent<Camera>().orthographicSize:0.##}");
+                          $"camera size {gameCamera.GetComponent<Camera>().orthographicSize:0.##}" +
+                          (gameCamera.GetComponent<CameraShake>().isShaking ? " (shaking)" : "") +
+                          $", health bar {canvas.Find("HealthBar").GetComponent<Slider>().value:0.#}");
             var ghostie = GameObject.Find("Ghostie");
             status.Append($"\nghost at {Pos(ghostie)}, {(ghostie.GetComponent<GhostDamage>().enabled ? "hunting" : "waiting")}");
         }
