@@ -194,10 +194,7 @@ public static class Scenes
             Set(shopLock, "pedestal" + i + "Script", shopPedestal.GetComponent<WeaponGenerator>());
         }
         shop = Art("Shop", shopContent);
-        foreach (var art in new[] { pedestal, staircase, potion, blacksmith, shop })
-        {
-            FillBlanks(art);
-        }
+        FillBlanks(EngineHost.Prefabs.gameObject);
     }
 
     static void BuildEnemies()
@@ -288,11 +285,6 @@ public static class Scenes
         Set(wizardAI, "warningSign", wizard.transform.Find("WarningSign").gameObject);
         Set(wizardAI, "fireballPrefab", fireball);
         Set(wizardAI, "startTeleportParticles", Prefab("TeleportParticles"));
-
-        foreach (var enemy in new[] { skeleton, sludge, vampire, witch, wizard })
-        {
-            FillBlanks(enemy);
-        }
     }
 
     static GameObject Enemy(string name, float health, string tag = "Untagged")
@@ -351,7 +343,6 @@ public static class Scenes
         var card = Child(weapon.transform, "Card").AddComponent<CardName>();
         card.cardName = name;
         card.cardSprite = cardIcon;
-        FillBlanks(weapon);
         return weapon;
     }
 
@@ -409,7 +400,6 @@ public static class Scenes
             Set(spawnerCollider, "enemySpawnParticle", spawnEffect);
             spawnerCollider.verticalGroup = Groups(enemySpawner, (-5f, 3f), (-5f, -3f), (5f, 3f), (5f, -3f));
             spawnerCollider.horizontalGroup = Groups(enemySpawner, (-4f, 4f), (4f, 4f), (-4f, -4f), (4f, -4f));
-            FillBlanks(enemySpawner);
         }
         return room;
     }

@@ -119,7 +119,6 @@ public class CombatTests : GameTest
         Assert.Equal(1f, Time.timeScale);
         Assert.NotNull(GameObject.Find("EmpoweredAttack(Clone)"));
         Assert.Null(GameObject.Find("EmpowerIcon(Clone)"));
-        Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
     [Fact]

@@ -23,7 +23,6 @@ public class EnemyTests : GameTest
         Spawn(Scenes.sludge, 5f);
         Do("wait 7");
         Assert.True(PlayerHealth.health < 100f);
-        Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
     [Fact]
@@ -41,7 +40,6 @@ public class EnemyTests : GameTest
         Do("wait 3");
         Assert.Equal(90f, PlayerHealth.health);
         Assert.True(sprite.enabled);
-        Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
     [Fact]
@@ -69,7 +67,6 @@ public class EnemyTests : GameTest
         Assert.Equal(9f, Mathf.Abs(wizard.transform.position.x));
         Do("wait 4");
         Assert.True(PlayerHealth.health < 100f);
-        Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
     [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 // Each test starts the example's game on a clean engine with its own PlayerPrefs file and drives it
 // with the example's commands and scenes
-public abstract class GameTest
+public abstract class GameTest : System.IDisposable
 {
     static readonly string prefs = Path.Combine(Path.GetTempPath(), $"cyrus-tests-{System.Environment.ProcessId}.txt");
 
@@ -19,6 +19,9 @@ public abstract class GameTest
         PlayerHealth.evadeChance = 0f;
         Boot();
     }
+
+    // No test may log an exception from the game's scripts
+    public void Dispose() => Assert.Equal(0, EngineHost.ExceptionCount);
 
     // A run of the program: what a restart keeps is the PlayerPrefs file
     protected static void Boot()

@@ -34,7 +34,6 @@ public class RoomTests : GameTest
         }
         Do("wait 0.1");
         Assert.True(spawner == null);
-        Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
     [Fact]
