@@ -78,6 +78,12 @@ public class CombatTests : GameTest
         PlayerHealth.health = 99f;
         Hit(Goblin());
         Assert.Equal(100f, PlayerHealth.health);
+
+        Hold("Bow", new Affix { type = AffixType.ApplyEffect, value = 100f, targetEffect = "poison" });
+        goblin = Goblin();
+        Do("attack", "wait 0.1");
+        Assert.Equal(new[] { "poison" }, goblin.enemyEffects);
+        Assert.NotNull(GameObject.Find("PoisonCloud(Clone)"));
     }
 
     [Fact]
