@@ -158,9 +158,6 @@ public struct Color
 
     public static Color white => new Color(1f, 1f, 1f);
     public static Color black => new Color(0f, 0f, 0f);
-    public static Color red => new Color(1f, 0f, 0f);
-    public static Color green => new Color(0f, 1f, 0f);
-    public static Color blue => new Color(0f, 0f, 1f);
     public static Color yellow => new Color(1f, 0.92f, 0.016f);
     public static Color clear => new Color(0f, 0f, 0f, 0f);
 
@@ -212,9 +209,7 @@ public static class Mathf
     public static float Sin(float f) => MathF.Sin(f);
     public static float Atan2(float y, float x) => MathF.Atan2(y, x);
     public static float Sqrt(float f) => MathF.Sqrt(f);
-    public static float Pow(float f, float p) => MathF.Pow(f, p);
     public static int RoundToInt(float f) => (int)MathF.Round(f);
-    public static int FloorToInt(float f) => (int)MathF.Floor(f);
 
     internal static string F(float v) => v.ToString("F2", CultureInfo.InvariantCulture);
 }

@@ -319,7 +319,6 @@ public class Component : Object
 public class Behaviour : Component
 {
     public bool enabled = true;
-    public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
 }
 
 public class MonoBehaviour : Behaviour

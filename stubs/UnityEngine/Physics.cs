@@ -17,7 +17,7 @@ public class Rigidbody2D : Component
     public void MovePosition(Vector2 position) { target = position; moving = true; }
 }
 
-public class Collider2D : Behaviour { public bool isTrigger; public Vector2 offset; }
+public class Collider2D : Behaviour { public Vector2 offset; }
 
 public class BoxCollider2D : Collider2D { public Vector2 size = Vector2.one; }
 public class CircleCollider2D : Collider2D { public float radius = 0.5f; }

@@ -9,7 +9,7 @@ namespace UnityEngine;
 
 public static class PlayerPrefs
 {
-    // key -> (type 'i', 'f' or 's'; value as invariant text), loaded on first access.
+    // key -> (type 'i' or 'f'; value as invariant text), loaded on first access.
     static Dictionary<string, (char type, string value)> data;
     static Dictionary<string, (char type, string value)> Data => data ??= Load();
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
@@ -34,15 +34,10 @@ public static class PlayerPrefs
 
     public static void SetInt(string key, int value) => Data[key] = ('i', value.ToString(Inv));
     public static void SetFloat(string key, float value) => Data[key] = ('f', value.ToString("R", Inv));
-    public static void SetString(string key, string value) => Data[key] = ('s', value ?? "");
     public static int GetInt(string key, int defaultValue = 0) =>
         Data.TryGetValue(key, out var e) && e.type == 'i' && int.TryParse(e.value, NumberStyles.Integer, Inv, out int v) ? v : defaultValue;
     public static float GetFloat(string key, float defaultValue = 0f) =>
         Data.TryGetValue(key, out var e) && e.type == 'f' && float.TryParse(e.value, NumberStyles.Float, Inv, out float v) ? v : defaultValue;
-    public static string GetString(string key, string defaultValue = "") =>
-        Data.TryGetValue(key, out var e) && e.type == 's' ? e.value : defaultValue;
-    public static bool HasKey(string key) => Data.ContainsKey(key);
-    public static void DeleteAll() => Data.Clear();
 
     public static void Save()
     {
