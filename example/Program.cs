@@ -127,7 +127,6 @@ public static class Commands
     {
         var card = gameCamera.transform.Find("Canvas/" + name);
         if (weapon == null) return name + ": none";
-        card.GetComponent<WeaponCardsUpdater>().UpdateCard();
         var texts = new[] { "nameText", "damageText", "attackSpeedText", "criticalHitChanceText", "affixText" }
             .Select(text => Regex.Replace(card.Find(text).GetComponent<TextMeshProUGUI>().text, "<[^>]+>", ""));
         return name + ":\n  " + string.Join("\n  ", texts);
@@ -138,7 +137,7 @@ public static class Commands
         var manager = GameObject.Find("RoomManager");
         if (manager == null) return "no dungeon here";
         var roomManager = manager.GetComponent<RoomManager>();
-        var rooms = manager.GetComponent<DynamicCulling>().allRooms.Where(room => room != null).ToList();
+        var rooms = manager.GetComponent<DynamicCulling>().allRooms.Prepend(GameObject.Find("StartRoom")).Where(room => room != null).ToList();
         var map = new StringBuilder($"depth {RoomManager.currentDepth}, complexity {roomManager.dungeonComplexity}, rooms {rooms.Count}");
         foreach (var room in rooms)
         {

@@ -32,7 +32,7 @@ public class FloorTests : GameTest
     [Fact]
     public void TheStaircaseLeadsDownToANewDungeon()
     {
-        Play();
+        Play(7); // the staircase at (48, 0), farther from the start room than the cull distance
         var ghost = GameObject.Find("Ghostie").GetComponent<GhostDamage>();
         ghost.enabled = true;
         var staircase = RoomWith("Staircase(Clone)");
@@ -50,6 +50,8 @@ public class FloorTests : GameTest
         Assert.True(staircase == null);
         Assert.True(Manager.currentRooms >= 6);
         Assert.Equal(Manager.currentRooms + 1, Rooms.Count);
+        Assert.Equal(Rooms.Count, Rooms.Select(room => room.transform.position.ToString()).Distinct().Count());
+        Assert.Contains("health 100/100", Do("status"));
         Assert.Equal(new Vector3(0f, 30f, 0f), ghost.transform.position);
     }
 

@@ -32,6 +32,7 @@ public class PlayerMovement : MonoBehaviour
         if (other.GetComponent<WeaponStatsGenerator>() != null && other.gameObject != activeWeapon)
         {
             switchingWeapon = other.gameObject;
+            UpdateCards();
         }
         else if (other.CompareTag("Staircase") && staircaseInteraction)
         {
@@ -45,6 +46,7 @@ public class PlayerMovement : MonoBehaviour
         if (other.gameObject == switchingWeapon)
         {
             switchingWeapon = null;
+            UpdateCards();
         }
     }
 
@@ -75,6 +77,15 @@ public class PlayerMovement : MonoBehaviour
             {
                 PlayerHealth.evadeChance += affix.value;
             }
+        }
+        UpdateCards();
+    }
+
+    private void UpdateCards()
+    {
+        foreach (var card in GameObject.Find("GameCamera").GetComponentsInChildren<WeaponCardsUpdater>())
+        {
+            card.UpdateCard();
         }
     }
 

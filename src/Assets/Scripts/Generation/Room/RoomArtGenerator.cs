@@ -12,10 +12,8 @@ public class RoomArtGenerator : MonoBehaviour
     // ==================================================== Built-In
     private void Start()
     {
-        var manager = GameObject.Find("RoomManager");
-        roomManager = manager.GetComponent<RoomManager>();
+        roomManager = GameObject.Find("RoomManager").GetComponent<RoomManager>();
         roomManager.roomArtGenerators.Add(gameObject);
-        manager.GetComponent<DynamicCulling>().allRooms.Add(gameObject);
     }
 
     // ==================================================== Room Art
