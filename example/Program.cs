@@ -1,5 +1,6 @@
 // The start: plays the host's part for the game's scripts (Unity would load the scenes, run the
 // frames and read the input). Each typed line is one command, answered on standard output.
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -137,7 +138,7 @@ public static class Commands
         var manager = GameObject.Find("RoomManager");
         if (manager == null) return "no dungeon here";
         var roomManager = manager.GetComponent<RoomManager>();
-        var rooms = manager.GetComponent<DynamicCulling>().allRooms.Prepend(GameObject.Find("StartRoom")).Where(room => room != null).ToList();
+        var rooms = Rooms();
         var map = new StringBuilder($"depth {RoomManager.currentDepth}, complexity {roomManager.dungeonComplexity}, rooms {rooms.Count}");
         foreach (var room in rooms)
         {
@@ -160,6 +161,12 @@ public static class Commands
             map.Append($"\nlightning bolt at {Pos(bolt.gameObject)}");
         }
         return map.ToString();
+    }
+
+    // The start room, which the Game scene holds, then the rooms that GhostRoom placed
+    public static List<GameObject> Rooms()
+    {
+        return GameObject.Find("RoomManager").GetComponent<DynamicCulling>().allRooms.Prepend(GameObject.Find("StartRoom")).Where(room => room != null).ToList();
     }
 
     static string Content(GameObject room)

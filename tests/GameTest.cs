@@ -38,7 +38,7 @@ public abstract class GameTest : System.IDisposable
     protected static GameObject Cyrus => GameObject.Find("Cyrus");
     protected static PlayerMovement Movement => Cyrus.GetComponent<PlayerMovement>();
     protected static RoomManager Manager => GameObject.Find("RoomManager").GetComponent<RoomManager>();
-    protected static List<GameObject> Rooms => GameObject.Find("RoomManager").GetComponent<DynamicCulling>().allRooms.Prepend(GameObject.Find("StartRoom")).ToList();
+    protected static List<GameObject> Rooms => Commands.Rooms();
     protected static GameObject RoomWith(string child) => Rooms.First(room => room.transform.Find(child) != null);
     protected static GameObject At(float x, float y) => Rooms.FirstOrDefault(room => Vector2.Distance(room.transform.position, new Vector2(x, y)) < 1f);
 
