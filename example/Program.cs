@@ -21,7 +21,14 @@ public static class Program
         {
             if (line.Trim().Length > 0)
             {
-                System.Console.WriteLine(Commands.Execute(line));
+                try
+                {
+                    System.Console.WriteLine(Commands.Execute(line));
+                }
+                catch (System.Exception e) when (e is System.FormatException || e is System.IndexOutOfRangeException)
+                {
+                    System.Console.WriteLine(line.Trim() + ": a number is missing or is not a number");
+                }
             }
         }
     }

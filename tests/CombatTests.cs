@@ -32,6 +32,13 @@ public class CombatTests : GameTest
         Assert.Equal(0.1f, Time.timeScale);
         Do("wait 0.15");
         Assert.Equal(1f, Time.timeScale);
+
+        // one swing crits two enemies: the camera gets back its size
+        float size = GameObject.Find("GameCamera").GetComponent<Camera>().orthographicSize;
+        Goblin();
+        Spawn(Scenes.goblin, 1f, 0.2f).GetComponent<EnemyHealth>().knockbackForce = 0f;
+        Do("attack", "wait 0.65");
+        Assert.Equal(size, GameObject.Find("GameCamera").GetComponent<Camera>().orthographicSize);
     }
 
     [Fact]
@@ -125,6 +132,13 @@ public class CombatTests : GameTest
         Assert.Equal(1f, Time.timeScale);
         Assert.NotNull(GameObject.Find("EmpoweredAttack(Clone)"));
         Assert.Null(GameObject.Find("EmpowerIcon(Clone)"));
+
+        // one swing: the first hit is empowered and so crits, the second zooms; the camera gets back its size
+        Do("wait 1");
+        Goblin();
+        Spawn(Scenes.goblin, 1f, 0.2f).GetComponent<EnemyHealth>().knockbackForce = 0f;
+        Do("attack", "wait 2");
+        Assert.Equal(5f, GameObject.Find("GameCamera").GetComponent<Camera>().orthographicSize);
     }
 
     [Fact]

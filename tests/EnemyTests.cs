@@ -55,6 +55,12 @@ public class EnemyTests : GameTest
         var minion = Assert.Single(spawner.GetComponent<EnemySpawnerCollider>().aliveEnemies);
         Assert.Equal("Goblin(Clone)", minion.name);
         Assert.Equal(10f, minion.GetComponent<EnemyHealth>().coinDropCount);
+
+        // with Cyrus beside her, each countdown ends in a summoning
+        witch.GetComponent<WitchAI>().speed = 0f;
+        Goto(witch.transform.position + new Vector3(-1f, 0f, 0f));
+        Do("wait 26");
+        Assert.Equal(3, spawner.GetComponent<EnemySpawnerCollider>().aliveEnemies.Count);
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -10,7 +11,15 @@ public class FloorTests : GameTest
     [Fact]
     public void PlayGeneratesADungeonOfTheDepthsComplexity()
     {
-        Play();
+        // the start, typed: a command short of its number is answered and the next ones still run
+        var stdout = System.Console.Out;
+        var output = new StringWriter();
+        System.Console.SetIn(new StringReader("seed\nwait soon\nseed 1\nplay\nwait 25\n"));
+        System.Console.SetOut(output);
+        EngineHost.Reset();
+        Program.Main();
+        System.Console.SetOut(stdout);
+        Assert.StartsWith("seed: a number is missing or is not a number\nwait soon: a number is missing or is not a number\nseed 1\n", output.ToString().Replace("\r", ""));
 
         Assert.Equal(1, RoomManager.currentDepth);
         Assert.True(Manager.currentRooms >= Manager.dungeonComplexity);

@@ -79,6 +79,7 @@ public class WitchAI : MonoBehaviour {
     private IEnumerator Countdown() {
         yield return new WaitForSeconds(3f);
         StartCoroutine(SpawnMinionsCountdown());
+        spawnCoroutine = null;
     }
 
     private IEnumerator SpawnMinionsCountdown() {

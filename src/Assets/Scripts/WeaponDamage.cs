@@ -23,6 +23,7 @@ public class WeaponDamage : MonoBehaviour
     public bool BelowHalfHealthBoost { get; private set; }
 
     private Coroutine timeSlowCoroutine;
+    private float timeSlowInitialSize;
 
     private void Start()
     {
@@ -71,6 +72,7 @@ public class WeaponDamage : MonoBehaviour
 
         if (empowered) {
             StartCoroutine(EmpowerCooldown());
+            if (timeSlowCoroutine != null) mainCamera.orthographicSize = timeSlowInitialSize;
             GameObject.Find("Cyrus").GetComponent<PlayerHealth>().EmpowerAttack();
             empowered = false;
         }
@@ -170,6 +172,7 @@ public class WeaponDamage : MonoBehaviour
     {
         if (timeSlowCoroutine != null) {
             StopCoroutine(timeSlowCoroutine);
+            mainCamera.orthographicSize = timeSlowInitialSize;
             timeSlowCoroutine = null;
         }
 
@@ -182,6 +185,7 @@ public class WeaponDamage : MonoBehaviour
         Time.timeScale = 0.1f;
         Time.fixedDeltaTime = 0.02f * Time.timeScale;
         float initialSize = mainCamera.orthographicSize;
+        timeSlowInitialSize = initialSize;
         mainCamera.orthographicSize = initialSize * 0.99f;
 
         yield return new WaitForSecondsRealtime(0.1f);
