@@ -281,7 +281,7 @@ public class RoomManager : MonoBehaviour
         activeRoomPlacement = false;
     }
 
-    public void ResetAcitveArtPlacement()
+    public void ResetActiveArtPlacement()
     {
         Invoke("ResetArtPlacement", 0.25f);
     }

@@ -25,7 +25,7 @@ public class RoomArtGenerator : MonoBehaviour
 
     public void SpawnEmptyRoom()
     {
-        roomManager.ResetAcitveArtPlacement();
+        roomManager.ResetActiveArtPlacement();
     }
 
     public void StaircaseRoom()
@@ -59,12 +59,12 @@ public class RoomArtGenerator : MonoBehaviour
         {
             spawner.gameObject.SetActive(true);
         }
-        roomManager.ResetAcitveArtPlacement();
+        roomManager.ResetActiveArtPlacement();
     }
 
     private GameObject PlaceArt(GameObject art)
     {
-        roomManager.ResetAcitveArtPlacement();
+        roomManager.ResetActiveArtPlacement();
         return Instantiate(art, transform.position, Quaternion.identity, transform);
     }
 
