@@ -29,12 +29,12 @@ public class LightningBoltAnimation : MonoBehaviour
 
     private void PlayLightningAir()
     {
-        audioSource = new GameObject("TempLightningAudio").AddComponent<AudioSource>();;
+        audioSource = new GameObject("TempLightningAudio").AddComponent<AudioSource>();
  
         audioSource.transform.position = transform.position;
         audioSource.outputAudioMixerGroup = sfxMixerGroup;
         audioSource.clip = lightningAir;
-        audioSource.pitch = Random.Range(1, 1);
+        audioSource.pitch = 1f;
         audioSource.Play();
 
         Destroy(audioSource.gameObject, lightningAir.length);

@@ -125,7 +125,7 @@ public class MusicManager : MonoBehaviour
     {
         if (instance != null)
         {
-            instance.PlaySound(instance.alertClip, Random.Range(1, 1));
+            instance.PlaySound(instance.alertClip, 1f);
         }
     }
 
@@ -141,9 +141,9 @@ public class MusicManager : MonoBehaviour
     {
         if (isButton)
         {
-            PlaySound(buttonPress, Random.Range(1, 1));
+            PlaySound(buttonPress, 1f);
             return;
         }
-        PlaySound(changeSlider, Random.Range(1, 1));
+        PlaySound(changeSlider, 1f);
     }
 }
