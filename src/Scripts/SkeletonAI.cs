@@ -178,7 +178,7 @@ public class SkeletonAI : MonoBehaviour
     {
         linePrefab = Instantiate(line, transform.position, Quaternion.identity);
         Vector2 position = transform.position;
-        WaitForSeconds wait = new WaitForSeconds(0.016666668f);
+        WaitForSeconds wait = new WaitForSeconds(1f / 60f);
 
         while (updateLinePrefab)
         {

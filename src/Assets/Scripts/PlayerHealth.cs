@@ -93,15 +93,14 @@ public class PlayerHealth : MonoBehaviour
             }
             Vector3 offset = 3.5f * Mathf.Sign(direction) * transform.right;
             empoweredAttack.transform.position += offset;
-            float resetSize = initialSize;
 
-            while (mainCamera.orthographicSize < resetSize)
+            while (mainCamera.orthographicSize < initialSize)
             {
                 mainCamera.orthographicSize += 10f * Time.unscaledDeltaTime;
-                mainCamera.transform.position = Vector3.Lerp(targetPosition, initialPosition, (mainCamera.orthographicSize - (initialSize - zoomAmount)) / zoomAmount);
+                mainCamera.transform.position = Vector3.Lerp(targetPosition, initialPosition, (mainCamera.orthographicSize - targetSize) / zoomAmount);
                 yield return null;
             }
-            mainCamera.orthographicSize = resetSize;
+            mainCamera.orthographicSize = initialSize;
             mainCamera.transform.position = initialPosition;
             mainCamera.GetComponent<CameraShake>().CallCameraShake(0.5f, 1);
         }

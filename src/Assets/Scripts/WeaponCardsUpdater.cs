@@ -61,7 +61,7 @@ public class WeaponCardsUpdater : MonoBehaviour
                 }
             }
 
-            nameText.text = $"{weaponInformation.cardName} - <color=yellow>Lv. {ToRoman((int)weaponStats.level)} (+{weaponStats.quality})</color>";
+            nameText.text = $"{weaponInformation.cardName} - <color=yellow>Lv. {ToRoman(weaponStats.level)} (+{weaponStats.quality})</color>";
             damageText.text = $"<color=#FF5B5B><size=6>{Mathf.RoundToInt(weaponStats.trueDamage)} DPS</size></color> <color=yellow>(+{Mathf.RoundToInt(((weaponStats.trueDamage / weaponStats.baseDPS) - 1) * 100)}%)</color>";
             attackSpeedText.text = $"{(weaponStats.attackFrames / 60f):F2}s Attack Speed";
             criticalHitChanceText.text = $"{weaponStats.criticalHitChance}% <color=#9BA4FF>Critical</color> Chance";

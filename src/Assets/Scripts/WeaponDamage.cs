@@ -101,7 +101,7 @@ public class WeaponDamage : MonoBehaviour
             else if (affix.type == AffixType.EmpowerAttack && !empowerCooldown && !empowered && Random.value <= affix.value / 100f)
             {
                 empowered = true;
-                Instantiate(playerMovement.empowerIcon, playerMovement.transform.position + new UnityEngine.Vector3(-0.003f, 0.4325f, 0f), UnityEngine.Quaternion.identity, playerMovement.transform);
+                Instantiate(playerMovement.empowerIcon, playerMovement.transform.position + new Vector3(-0.003f, 0.4325f, 0f), Quaternion.identity, playerMovement.transform);
             }
             else if (affix.type == AffixType.ChainLightning && Random.value <= 0.5f)
             {
