@@ -5,8 +5,8 @@ public class BatAI : MonoBehaviour {
 
     [SerializeField] private GameObject warning;
     [SerializeField] private GameObject line;
-    private GameObject warningPrefab;
-    private GameObject linePrefab;
+    private GameObject warningInstance;
+    private GameObject lineInstance;
     [SerializeField] private BatDamage batDamage;
     [SerializeField] private SpriteRenderer spriteRenderer;
     [SerializeField] private GameObject chillIcon;
@@ -22,8 +22,8 @@ public class BatAI : MonoBehaviour {
         player = GameObject.Find("Cyrus");
         startPosition = new Vector2(transform.position.x, transform.position.y);
         targetPosition = new Vector2(player.transform.position.x, player.transform.position.y);
-        warningPrefab = Instantiate(warning, targetPosition, Quaternion.identity);
-        linePrefab = Instantiate(line);
+        warningInstance = Instantiate(warning, targetPosition, Quaternion.identity);
+        lineInstance = Instantiate(line);
     }
 
     public void Initialize(GameObject vampireParent)
@@ -37,7 +37,7 @@ public class BatAI : MonoBehaviour {
 
         if (vampire == null)
         {
-            Destroy(warningPrefab);
+            Destroy(warningInstance);
             Destroy(gameObject);
         }
         
@@ -49,8 +49,8 @@ public class BatAI : MonoBehaviour {
 
             if (Vector3.Distance(transform.position, targetPosition) < 0.1f)
             {
-                Destroy(warningPrefab);
-                Destroy(linePrefab);
+                Destroy(warningInstance);
+                Destroy(lineInstance);
                 returning = true;
             }
         }
@@ -69,7 +69,7 @@ public class BatAI : MonoBehaviour {
     
     private void UpdateWarningLine(Vector3 from, Vector3 to)
     {
-        if (linePrefab == null) return;
+        if (lineInstance == null) return;
 
         Vector3 dir = to - from;
         float dist = dir.magnitude;
@@ -78,15 +78,15 @@ public class BatAI : MonoBehaviour {
         
         Vector3 normalizedDir = dir.normalized;
         
-        Vector3 scale = linePrefab.transform.localScale;
-        linePrefab.transform.localScale = new Vector3(maxDist, 1f, scale.z);
+        Vector3 scale = lineInstance.transform.localScale;
+        lineInstance.transform.localScale = new Vector3(maxDist, 1f, scale.z);
         
         Vector3 finalPosition = from + normalizedDir * maxDist;
         
         Vector3 midPoint = (from + finalPosition) * 0.5f;
         float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
         
-        linePrefab.transform.SetPositionAndRotation(midPoint, Quaternion.Euler(0, 0, angle));
+        lineInstance.transform.SetPositionAndRotation(midPoint, Quaternion.Euler(0, 0, angle));
     }
 
     public IEnumerator SpawnChill()
@@ -97,6 +97,6 @@ public class BatAI : MonoBehaviour {
     
     private void OnDestroy()
     {
-        Destroy(linePrefab);
+        Destroy(lineInstance);
     }
 }

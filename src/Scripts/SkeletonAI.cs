@@ -14,8 +14,8 @@ public class SkeletonAI : MonoBehaviour
     [SerializeField] private GameObject warningSign;
     public bool damageEnabled = false;
     [SerializeField] private GameObject line;
-    private GameObject linePrefab;
-    private bool updateLinePrefab;
+    private GameObject lineInstance;
+    private bool updateLineInstance;
     [SerializeField] private Transform shadow;
 
     private Vector2 moveDir;
@@ -87,19 +87,19 @@ public class SkeletonAI : MonoBehaviour
 
     private void UpdateWarningLine(Vector3 from, Vector3 to)
     {
-        if (linePrefab == null) return;
+        if (lineInstance == null) return;
 
         Vector3 dir = to - from;
         float dist = dir.magnitude;
         Vector3 normDir = dir.normalized;
         
-        Vector3 scale = linePrefab.transform.localScale;
-        linePrefab.transform.localScale = new Vector3(dist, 1f, scale.z);
+        Vector3 scale = lineInstance.transform.localScale;
+        lineInstance.transform.localScale = new Vector3(dist, 1f, scale.z);
         
         Vector3 midPoint = (from + to) * 0.5f;
         float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
         
-        linePrefab.transform.SetPositionAndRotation(midPoint, Quaternion.Euler(0, 0, angle));
+        lineInstance.transform.SetPositionAndRotation(midPoint, Quaternion.Euler(0, 0, angle));
     }
 
     private void HandleChase()
@@ -116,8 +116,8 @@ public class SkeletonAI : MonoBehaviour
         canLunge = false;
         enemyHealth.knockbackForce = 0f;
         
-        updateLinePrefab = true;
-        StartCoroutine(UpdateLinePrefab());
+        updateLineInstance = true;
+        StartCoroutine(UpdateLineInstance());
         
         warningSign.SetActive(true);
         MusicManager.Alert();
@@ -126,7 +126,7 @@ public class SkeletonAI : MonoBehaviour
         
         yield return new WaitForSeconds(preLungeDelay);
         
-        updateLinePrefab = false;
+        updateLineInstance = false;
         
         warningSign.SetActive(false);
         
@@ -160,7 +160,7 @@ public class SkeletonAI : MonoBehaviour
         }
 
         damageEnabled = false;
-        Destroy(linePrefab);
+        Destroy(lineInstance);
         
         enemyHealth.knockbackForce = 20f;
         
@@ -174,13 +174,13 @@ public class SkeletonAI : MonoBehaviour
         canLunge = true;
     }
 
-    private IEnumerator UpdateLinePrefab()
+    private IEnumerator UpdateLineInstance()
     {
-        linePrefab = Instantiate(line, transform.position, Quaternion.identity);
+        lineInstance = Instantiate(line, transform.position, Quaternion.identity);
         Vector2 position = transform.position;
         WaitForSeconds wait = new WaitForSeconds(1f / 60f);
 
-        while (updateLinePrefab)
+        while (updateLineInstance)
         {
             Vector2 dir = (player.position - (Vector3)position).normalized;
             UpdateWarningLine(position, position + dir * spacingDistance);
@@ -194,6 +194,6 @@ public class SkeletonAI : MonoBehaviour
     
     private void OnDestroy()
     {
-        Destroy(linePrefab);
+        Destroy(lineInstance);
     }
 }

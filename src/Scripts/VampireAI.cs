@@ -106,9 +106,9 @@ public class VampireAI : MonoBehaviour
         healthBar.SetActive(false);
         boxCollider2D.enabled = false;
         
-        GameObject batPrefab = Instantiate(bat, transform.position, Quaternion.identity);
+        GameObject batInstance = Instantiate(bat, transform.position, Quaternion.identity);
 
-        BatAI batAI = batPrefab.GetComponent<BatAI>();
+        BatAI batAI = batInstance.GetComponent<BatAI>();
         batAI.Initialize(gameObject);
         
         MusicManager.PlaySFX(batSound, 0.8f, 1.2f);
@@ -119,7 +119,7 @@ public class VampireAI : MonoBehaviour
             StartCoroutine(batAI.SpawnChill());
         }
 
-        while (batPrefab != null)
+        while (batInstance != null)
         {
             yield return null;
         }

@@ -23,8 +23,8 @@ public class SpawnPoint : MonoBehaviour
         }
         else
         {
-            var ghostInstant = Instantiate(ghostRoom, transform.position, Quaternion.identity);
-            var ghostScript = ghostInstant.GetComponent<GhostRoom>();
+            var ghostInstance = Instantiate(ghostRoom, transform.position, Quaternion.identity);
+            var ghostScript = ghostInstance.GetComponent<GhostRoom>();
             ghostScript.filterType = filterType;
             Destroy(gameObject);
         }

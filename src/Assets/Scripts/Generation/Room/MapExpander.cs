@@ -16,8 +16,8 @@ public class MapExpander : MonoBehaviour
 
             if (mapChild != null)
             {
-                var instant = Instantiate(mapChild, other.transform.position, Quaternion.identity);
-                instant.SetActive(true);
+                var instance = Instantiate(mapChild, other.transform.position, Quaternion.identity);
+                instance.SetActive(true);
                 Destroy(mapChild);
                 mapExpanded = true;
             }

@@ -12,10 +12,10 @@ public class WeaponGenerator : MonoBehaviour
 
     private void Start()
     {
-        var weaponInstant = Instantiate(weaponPrefabs[Random.Range(0, weaponPrefabs.Count)], transform.position, 
+        var weaponInstance = Instantiate(weaponPrefabs[Random.Range(0, weaponPrefabs.Count)], transform.position, 
                                         Quaternion.identity, transform);
 
-        var weaponScript = weaponInstant.GetComponent<WeaponStatsGenerator>();
+        var weaponScript = weaponInstance.GetComponent<WeaponStatsGenerator>();
         weaponScript.depth = RoomManager.currentDepth + depthIncrease;
         weaponScript.Initialize();
     }
