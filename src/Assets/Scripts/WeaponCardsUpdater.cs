@@ -111,7 +111,7 @@ public class WeaponCardsUpdater : MonoBehaviour
         {
             return chance > 30
                 ? $"<color=#FFC323>{chance}% to evade incoming damage</color>"
-                : $"<color=#86D98C>{affix.value}% to evade incoming damage</color>";
+                : $"<color=#86D98C>{chance}% to evade incoming damage</color>";
         }
 
         // Color based damage value
@@ -125,8 +125,8 @@ public class WeaponCardsUpdater : MonoBehaviour
         string GetDamageEffectColor(float value)
         {
             return value == 35
-                ? $"<color=#FFC323>+{affix.value}% damage to</color> {GetEffectColor(affix.targetEffect)} <color=#FFC323>enemies</color>"
-                : $"<color=#86D98C>+{affix.value}% damage to</color> {GetEffectColor(affix.targetEffect)} <color=#86D98C>enemies</color>";
+                ? $"<color=#FFC323>+{value}% damage to</color> {GetEffectColor(affix.targetEffect)} <color=#FFC323>enemies</color>"
+                : $"<color=#86D98C>+{value}% damage to</color> {GetEffectColor(affix.targetEffect)} <color=#86D98C>enemies</color>";
         }
 
         return affix.type switch
